@@ -1,0 +1,23 @@
+using System;
+using System.Collections;
+using System.Text;
+using ca.veltania.csogateway.Converters.Interfaces;
+
+namespace ca.veltania.csogateway.Converters.Collections
+{
+    public class QueueToClientSideConverter : IToClientSideConverter
+    {
+        public void RenderObjectInstantiation(object sourceObject, StringBuilder builder)
+        {
+            Queue sourceCollection = (Queue)sourceObject;
+            builder.Append("new CsoGateway.Collections.Queue(");
+            Object[] queueObjects = sourceCollection.ToArray();
+            for (int i = 0; i < queueObjects.Length; i++)
+            {
+                ToClientSideMainConverter.RenderCsoCompatibleObject(queueObjects[i], builder);
+                if (i < (queueObjects.Length - 1)) builder.Append(',');
+            }
+            builder.Append(')');
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace ca.veltania.csogateway
+{
+    class WarningMessage
+    {
+        internal string id, message;
+
+        private WarningMessage(string i, string m)
+        {
+            id = i;
+            message = m;
+        }
+    }
+}
