@@ -634,7 +634,7 @@ namespace ca.veltania.csogateway.Reflection
       // Constructors
 
       // render the ctor
-      builder.AppendLine( string.Format( "{0}.{1} = function {0}${1}({2})", namespaceName, csoGenType.ServerSideType.Name, paramString ) );
+      builder.AppendLine( string.Format( "{0}.{1} = function {3}${1}({2})", namespaceName, csoGenType.ServerSideType.Name, paramString, namespaceName.Replace( '.', '$' ) ) );
       builder.AppendLine( "{" );
       if (baseTypeProperties.Count > 0)
       {
@@ -665,12 +665,12 @@ namespace ca.veltania.csogateway.Reflection
       {
         builder.AppendLine( "// " + property.Name + " property" );
 
-        builder.AppendLine( string.Format( "{0}.{1}.prototype.get_{2} = function {0}${1}$get_{2}()", namespaceName, csoGenType.ServerSideType.Name, property.Name ) );
+        builder.AppendLine( string.Format( "{0}.{1}.prototype.get_{2} = function {3}${1}$get_{2}()", namespaceName, csoGenType.ServerSideType.Name, property.Name, namespaceName.Replace( '.', '$' ) ) );
         builder.AppendLine( "{" );
         builder.AppendLine( "  return this._" + property.Name + ";" );
         builder.AppendLine( "}" );
 
-        builder.AppendLine( string.Format( "{0}.{1}.prototype.set_{2} = function {0}${1}$set_{2}(value)", namespaceName, csoGenType.ServerSideType.Name, property.Name ) );
+        builder.AppendLine( string.Format( "{0}.{1}.prototype.set_{2} = function {3}${1}$set_{2}(value)", namespaceName, csoGenType.ServerSideType.Name, property.Name, namespaceName.Replace( '.', '$' ) ) );
         builder.AppendLine( "{" );
         builder.AppendLine( "  this._" + property.Name + " = value;" );
         builder.AppendLine( "}" );
@@ -682,7 +682,7 @@ namespace ca.veltania.csogateway.Reflection
       if (hashSources.Count > 1)
       {
         builder.AppendLine( "// Hash sources" );
-        builder.AppendLine( string.Format( "{0}.{1}.prototype.getCsoHashSource = function {0}${1}$getCsoHashSource()", namespaceName, csoGenType.ServerSideType.Name ) );
+        builder.AppendLine( string.Format( "{0}.{1}.prototype.getCsoHashSource = function {2}${1}$getCsoHashSource()", namespaceName, csoGenType.ServerSideType.Name, namespaceName.Replace( '.', '$' ) ) );
         builder.AppendLine( "{" );
         builder.AppendLine( "  return new Array(" );
         for (int i = 0; i < hashSources.Count; i++)
@@ -695,7 +695,7 @@ namespace ca.veltania.csogateway.Reflection
       else if (hashSources.Count == 1)
       {
         builder.AppendLine( "// Hash sources" );
-        builder.AppendLine( string.Format( "{0}.{1}.prototype.getCsoHashSource = function {0}${1}$getCsoHashSource()", namespaceName, csoGenType.ServerSideType.Name ) );
+        builder.AppendLine( string.Format( "{0}.{1}.prototype.getCsoHashSource = function {2}${1}$getCsoHashSource()", namespaceName, csoGenType.ServerSideType.Name, namespaceName.Replace( '.', '$' ) ) );
         builder.AppendLine( "{" );
         builder.AppendLine( "  var x = new Array();" );
         builder.AppendLine( "  x[0]= this._" + hashSources[ 0 ].Name + ";" );
@@ -759,7 +759,7 @@ namespace ca.veltania.csogateway.Reflection
       // Constructors
 
       // render the ctor
-      builder.AppendLine( string.Format( "{0}.{1} = function {0}${1}({2})", namespaceName, csoGenType.ServerSideType.Name, paramString ) );
+      builder.AppendLine( string.Format( "{0}.{1} = function {3}${1}({2})", namespaceName, csoGenType.ServerSideType.Name, paramString, namespaceName.Replace( '.', '$' ) ) );
       builder.AppendLine( "{" );
       foreach (PropertyInfo property in definedProperties)
       {
@@ -785,12 +785,12 @@ namespace ca.veltania.csogateway.Reflection
       {
         builder.AppendLine( "// " + property.Name + " property" );
 
-        builder.AppendLine( string.Format( "{0}.{1}.prototype.get_{2} = function {0}${1}$get_{2}()", namespaceName, csoGenType.ServerSideType.Name, property.Name ) );
+        builder.AppendLine( string.Format( "{0}.{1}.prototype.get_{2} = function {3}${1}$get_{2}()", namespaceName, csoGenType.ServerSideType.Name, property.Name, namespaceName.Replace( '.', '$' ) ) );
         builder.AppendLine( "{" );
         builder.AppendLine( "  return this._" + property.Name + ";" );
         builder.AppendLine( "}" );
 
-        builder.AppendLine( string.Format( "{0}.{1}.prototype.set_{2} = function {0}${1}$set_{2}(value)", namespaceName, csoGenType.ServerSideType.Name, property.Name ) );
+        builder.AppendLine( string.Format( "{0}.{1}.prototype.set_{2} = function {3}${1}$set_{2}(value)", namespaceName, csoGenType.ServerSideType.Name, property.Name, namespaceName.Replace( '.', '$' ) ) );
         builder.AppendLine( "{" );
         builder.AppendLine( "  this._" + property.Name + " = value;" );
         builder.AppendLine( "}" );
@@ -802,7 +802,7 @@ namespace ca.veltania.csogateway.Reflection
       if (hashSources.Count > 1)
       {
         builder.AppendLine( "// Hash sources" );
-        builder.AppendLine( string.Format( "{0}.{1}.prototype.getCsoHashSource = function {0}${1}$getCsoHashSource()", namespaceName, csoGenType.ServerSideType.Name ) );
+        builder.AppendLine( string.Format( "{0}.{1}.prototype.getCsoHashSource = function {2}${1}$getCsoHashSource()", namespaceName, csoGenType.ServerSideType.Name, namespaceName.Replace( '.', '$' ) ) );
         builder.AppendLine( "{" );
         builder.AppendLine( "  return new Array(" );
         for (int i = 0; i < hashSources.Count; i++)
@@ -815,7 +815,7 @@ namespace ca.veltania.csogateway.Reflection
       else if (hashSources.Count == 1)
       {
         builder.AppendLine( "// Hash sources" );
-        builder.AppendLine( string.Format( "{0}.{1}.prototype.getCsoHashSource = function {0}${1}$getCsoHashSource()", namespaceName, csoGenType.ServerSideType.Name ) );
+        builder.AppendLine( string.Format( "{0}.{1}.prototype.getCsoHashSource = function {2}${1}$getCsoHashSource()", namespaceName, csoGenType.ServerSideType.Name, namespaceName.Replace( '.', '$' ) ) );
         builder.AppendLine( "{" );
         builder.AppendLine( "  var x = new Array();" );
         builder.AppendLine( "  x[0]= this._" + hashSources[ 0 ].Name + ";" );
@@ -1349,7 +1349,7 @@ namespace ca.veltania.csogateway.Reflection
       builder.AppendLine( "Type.registerNamespace('" + namespaceName + "');" );
       builder.AppendLine();
 
-      builder.AppendLine( string.Format( "{0}.{1} = function {0}${1}()", namespaceName, csoGenType.ServerSideType.Name ) );
+      builder.AppendLine( string.Format( "{0}.{1} = function {2}${1}()", namespaceName, csoGenType.ServerSideType.Name, namespaceName.Replace( '.', '$' ) ) );
       builder.AppendLine( "{" );
       builder.AppendLine( "}" );
       builder.AppendLine();

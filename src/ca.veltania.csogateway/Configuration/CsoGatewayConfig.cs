@@ -110,7 +110,7 @@ namespace ca.veltania.csogateway.Configuration
 
       for (var ctr = 0; ctr < this.Count; ctr++)
       {
-        if (this[ctr].TypeFullName == aType.FullName)
+        if (this[ctr].TypeFullName == aType.FullName || this[ctr].TypeFullName == aType.AssemblyQualifiedName)
         {
           typeValue = this[ctr].Value;
           break;

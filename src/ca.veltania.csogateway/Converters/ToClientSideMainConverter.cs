@@ -40,6 +40,14 @@ namespace ca.veltania.csogateway
         {
           builder.Append("\\\"");
         }
+        else if (s[ctr] == '\r')
+        {
+          builder.Append("\\r");
+        }
+        else if (s[ctr] == '\n')
+        {
+          builder.Append("\\n");
+        }
         else
         {
           builder.Append(s[ctr]);
@@ -189,7 +197,7 @@ namespace ca.veltania.csogateway
 
     private static void RenderArray(Array array, StringBuilder builder, Int32 iterationRank, Int32[] indexes)
     {
-      builder.Append("new Array(");
+      builder.Append("[");
 
       var myIndexes = new Int32[indexes.Length];
       Array.Copy(indexes, myIndexes, indexes.Length);
@@ -212,12 +220,12 @@ namespace ca.veltania.csogateway
         }
       }
 
-      builder.Append(")");
+      builder.Append("]");
     }
 
     private static void RenderGuid(Guid guid, StringBuilder builder)
     {
-      builder.Append(guid.ToString("D", CultureInfo.InvariantCulture));
+      RenderString(guid.ToString("D", CultureInfo.InvariantCulture), builder);
     }
 
     private static void RenderEquivalentCsoGeneratedType(object obj, StringBuilder builder)

@@ -79,7 +79,7 @@ namespace ca.veltania.csogateway.Controls
             {
                 writer.Write("<script type=\"text/javascript\" src=\"");
                 if (order[i].descriptorType == DependencyGraph.DescriptorType.CsoGeneratedTypeName
-                    || order[i].descriptorType == DependencyGraph.DescriptorType.NativeResource)
+                    || order[i].descriptorType == DependencyGraph.DescriptorType.CsoNativeScriptFile)
                 {
                     writer.Write("csogateway.axd?import=");
                     writer.Write(this.Page.Server.UrlEncode(order[i].descriptor));

@@ -10,7 +10,7 @@ namespace ca.veltania.csogateway.Converters.System
         public void RenderObjectInstantiation(object sourceObject, StringBuilder builder)
         {
             TimeSpan ts = (TimeSpan)sourceObject;
-            builder.Append(String.Format("new CsoGateway.System.TimeSpan(0,0,0,0,{0});",
+            builder.Append(String.Format("new CsoGateway.System.TimeSpan(0,0,0,0,{0})",
                 Convert.ToInt64(Math.Truncate(ts.TotalMilliseconds)).ToString("D", CultureInfo.InvariantCulture)));
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using ca.veltania.csogateway.DOM;
 
 namespace ca.veltania.csogateway.Converters.Interfaces
 {
