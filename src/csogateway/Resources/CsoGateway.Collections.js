@@ -55,7 +55,7 @@ CsoGateway.Collections.Hashing.registerClass('CsoGateway.Collections.Hashing');
 // class CsoGateway.Collections.List(item, item, ...)
 CsoGateway.Collections.List = function CsoGateway$Collections$List()
 {
-  this._items = CsoGateway.argumentsToArray(arguments);
+  this._items = Array.prototype.slice.call(arguments);
 }
 
 CsoGateway.Collections.List.prototype.get_count = function CsoGateway$Collections$List$get_count()
@@ -99,7 +99,7 @@ CsoGateway.Collections.Dictionary.prototype.containsKey = function CsoGateway$Co
 
 CsoGateway.Collections.Dictionary.prototype.get_item = function CsoGateway$Collections$Dictionary$get_item(key)
 {
-  return this.containsKey(key) ? this._values[CsoGateway.Collections.Hashing.getHashKey(key)] : undefined;
+  return this._values[CsoGateway.Collections.Hashing.getHashKey(key)];
 }
 
 CsoGateway.Collections.Dictionary.registerClass('CsoGateway.Collections.Dictionary');
@@ -107,7 +107,7 @@ CsoGateway.Collections.Dictionary.registerClass('CsoGateway.Collections.Dictiona
 // class CsoGateway.Collections.SortedList(key, value, key, value, ...): the keys arrive sorted
 CsoGateway.Collections.SortedList = function CsoGateway$Collections$SortedList()
 {
-  CsoGateway.Collections.SortedList.initializeBase(this, CsoGateway.argumentsToArray(arguments));
+  CsoGateway.Collections.SortedList.initializeBase(this, Array.prototype.slice.call(arguments));
 }
 
 CsoGateway.Collections.SortedList.registerClass('CsoGateway.Collections.SortedList', CsoGateway.Collections.Dictionary);
@@ -115,7 +115,7 @@ CsoGateway.Collections.SortedList.registerClass('CsoGateway.Collections.SortedLi
 // class CsoGateway.Collections.Queue(first, ..., last)
 CsoGateway.Collections.Queue = function CsoGateway$Collections$Queue()
 {
-  this._items = CsoGateway.argumentsToArray(arguments);
+  this._items = Array.prototype.slice.call(arguments);
 }
 
 CsoGateway.Collections.Queue.prototype.get_count = function CsoGateway$Collections$Queue$get_count()
@@ -138,7 +138,7 @@ CsoGateway.Collections.Queue.registerClass('CsoGateway.Collections.Queue');
 // class CsoGateway.Collections.Stack(bottom, ..., top)
 CsoGateway.Collections.Stack = function CsoGateway$Collections$Stack()
 {
-  this._items = CsoGateway.argumentsToArray(arguments);
+  this._items = Array.prototype.slice.call(arguments);
 }
 
 CsoGateway.Collections.Stack.prototype.get_count = function CsoGateway$Collections$Stack$get_count()
@@ -161,7 +161,7 @@ CsoGateway.Collections.Stack.registerClass('CsoGateway.Collections.Stack');
 // class CsoGateway.Collections.NameValueCollection(name, [values], name, [values], ...)
 CsoGateway.Collections.NameValueCollection = function CsoGateway$Collections$NameValueCollection()
 {
-  CsoGateway.Collections.NameValueCollection.initializeBase(this, CsoGateway.argumentsToArray(arguments));
+  CsoGateway.Collections.NameValueCollection.initializeBase(this, Array.prototype.slice.call(arguments));
 }
 
 CsoGateway.Collections.NameValueCollection.prototype.getValues = function CsoGateway$Collections$NameValueCollection$getValues(name)

@@ -5,8 +5,3 @@
 
 Type.registerNamespace('CsoGateway.System');
 Type.registerNamespace('CsoGateway.Collections');
-
-CsoGateway.argumentsToArray = function CsoGateway$argumentsToArray(args)
-{
-  return Array.prototype.slice.call(args);
-}
