@@ -49,7 +49,6 @@ namespace CsoGateway.Tests
       Assert.Equal("'line1\\r\\nline2'", Render("line1\r\nline2"));
       Assert.Equal("'00000000-0000-0000-0000-000000000000'", Render(Guid.Empty));
       Assert.Equal("[42]", Render(new[] { 42 }));
-      Assert.Equal("new CsoGateway.System.TimeSpan(0,0,0,0,2000)", Render(TimeSpan.FromSeconds(2)));
       Assert.EndsWith("new CsoGateway.System.TimeSpan(0,0,0,0,2000),'00000000-0000-0000-0000-000000000000',[42],null,null)",
         Render(new Employee { Shift = TimeSpan.FromSeconds(2), Codes = new[] { 42 } }));
     }
