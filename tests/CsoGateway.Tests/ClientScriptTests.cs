@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Web.Script.Serialization;
 using ca.veltania.csogateway.Reflection;
 using Xunit;
 
@@ -15,7 +14,7 @@ namespace CsoGateway.Tests
       var node = new ProcessStartInfo("node", "\"" + System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "page.js") + "\"") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
       using (var process = Process.Start(node))
       {
-        process.StandardInput.Write(new JavaScriptSerializer().Serialize(new { scripts, expression }));
+        process.StandardInput.Write(String.Join("\0", scripts) + "\0" + expression);
         process.StandardInput.Close();
         var output = process.StandardOutput.ReadToEnd();
         var error = process.StandardError.ReadToEnd();

@@ -9,7 +9,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.Web;
 using Xunit;
 
 namespace CsoGateway.Tests
@@ -94,7 +93,7 @@ namespace CsoGateway.Tests
 
     static List<String> Imports(String page)
     {
-      return Regex.Matches(page, scriptTag).Cast<Match>().Where(m => m.Groups[1].Success).Select(m => HttpUtility.UrlDecode(m.Groups[1].Value)).ToList();
+      return Regex.Matches(page, scriptTag).Cast<Match>().Where(m => m.Groups[1].Success).Select(m => WebUtility.UrlDecode(m.Groups[1].Value)).ToList();
     }
 
     static List<String> Variables(String page)
@@ -147,7 +146,7 @@ namespace CsoGateway.Tests
       var form = new NameValueCollection { { "PostBack", "Post back" } };
       foreach (Match field in Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]+\" value=\"([^\"]*)\" />"))
       {
-        form.Add(field.Groups[1].Value, HttpUtility.HtmlDecode(field.Groups[2].Value));
+        form.Add(field.Groups[1].Value, WebUtility.HtmlDecode(field.Groups[2].Value));
       }
 
       var postedBack = site.Post("Default.aspx", form);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -42,7 +43,7 @@ namespace CsoGateway.Tests
 
       Assert.Equal("_3._5._0._0._3._5._30729._1.MicrosoftAjax.js", imports[0]);
       Assert.Equal("CsoGatewayGlobalFunctions.js", imports[1]);
-      Func<String, Int32> position = name => Array.FindIndex(imports, import => HttpUtility.UrlDecode(import).StartsWith(name));
+      Func<String, Int32> position = name => Array.FindIndex(imports, import => WebUtility.UrlDecode(import).StartsWith(name));
       Assert.True(position("CsoGateway.System.js") < position("((Test.Model.Person)"));
       Assert.True(position("((Test.Model.Person)") < position("((Test.Model.Employee)"));
       Assert.True(position("((Test.Model.INamed)") < position("((Test.Model.Employee)"));
