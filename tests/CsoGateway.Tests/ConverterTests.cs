@@ -2,8 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.IO;
+using System.Reflection;
 using System.Text;
+using System.Web.UI;
 using ca.veltania.csogateway;
+using ca.veltania.csogateway.Controls;
 using Xunit;
 
 namespace CsoGateway.Tests
@@ -47,10 +51,22 @@ namespace CsoGateway.Tests
     public void RendersCreationStringsThatRunAsJavascript()
     {
       Assert.Equal("'line1\\r\\nline2'", Render("line1\r\nline2"));
+      Assert.Equal("'\\u003c/script> ends a script\\u2028'", Render("</script> ends a script\u2028"));
       Assert.Equal("'00000000-0000-0000-0000-000000000000'", Render(Guid.Empty));
       Assert.Equal("[42]", Render(new[] { 42 }));
       Assert.EndsWith("new CsoGateway.System.TimeSpan(0,0,0,0,2000),'00000000-0000-0000-0000-000000000000',[42],null,null)",
         Render(new Employee { Shift = TimeSpan.FromSeconds(2), Codes = new[] { 42 } }));
+    }
+
+    [Fact]
+    public void TrappedErrorStaysInItsScript()
+    {
+      Render(0L); // the library reads its settings before the page, as in a started site
+      var gateway = new ObjectGateway { Page = new Page(), VariableNameOnClientSide = "trapped", TrapException = true, SourceObject = new StringBuilder("</script>") };
+      typeof(Control).GetMethod("OnPreRender", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gateway, new Object[] { EventArgs.Empty });
+      var writer = new StringWriter();
+      gateway.RenderControl(new HtmlTextWriter(writer));
+      Assert.StartsWith("<script type=\"text/javascript\">var trapped = '[EXC-OG-003] Attempt to pass object (\\u003c/script>) in", writer.ToString());
     }
 
     [Fact]
@@ -60,7 +76,7 @@ namespace CsoGateway.Tests
       stack.Push(1);
       stack.Push(2);
       var genericStack = new Stack<Int32>(new[] { 1, 2 });
-      var nameValues = new NameValueCollection { { "a", "1" }, { "a", "2" }, { "b", "3" } };
+      var nameValues = new NameValueCollection { { "a", "1" }, { "a", "2" }, { "b", "3" }, { "c", null } };
       var strings = new StringDictionary { { "k", "v" } };
 
       Assert.Equal("new CsoGateway.Collections.List(1,2)", Render(new List<Int32> { 1, 2 }));
@@ -77,7 +93,7 @@ namespace CsoGateway.Tests
       Assert.Equal("new CsoGateway.Collections.Queue(1,2)", Render(new Queue<Int32>(new[] { 1, 2 })));
       Assert.Equal("new CsoGateway.Collections.Stack(1,2)", Render(stack));
       Assert.Equal("new CsoGateway.Collections.Stack(1,2)", Render(genericStack));
-      Assert.Equal("new CsoGateway.Collections.NameValueCollection('a',['1','2'],'b',['3'])", Render(nameValues));
+      Assert.Equal("new CsoGateway.Collections.NameValueCollection('a',['1','2'],'b',['3'],'c',[])", Render(nameValues));
       Assert.Equal("new CsoGateway.System.TimeSpan(0,0,0,0,90061001)", Render(new TimeSpan(1, 1, 1, 1, 1)));
     }
   }

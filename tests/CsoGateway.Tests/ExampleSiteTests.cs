@@ -164,8 +164,10 @@ namespace CsoGateway.Tests
       Assert.Contains("<a href=\"csogateway.axd?import=CsoGateway.Collections.js\">", site.Get("csogateway.axd?view=System.Collections.ArrayList"));
       Assert.Contains("Type 'System.Int32' maps to a javascript primitive type", site.Get("csogateway.axd?view=System.Int32"));
       Assert.Contains("Cannot find type 'No.Such.Type'.", site.Get("csogateway.axd?view=No.Such.Type"));
+      Assert.Contains("Cannot find type 'Dictionary&lt;,&gt;'.", site.Get("csogateway.axd?view=Dictionary<,>"));
       Assert.Contains("Type.registerNamespace", site.Get("csogateway.axd?import=_1._0._61025._0.MicrosoftAjax.js"));
       Assert.Contains("Unrecognized sub-command: everything", site.Get("csogateway.axd?reset=everything"));
+      Assert.Contains("Unrecognized sub-command: types&amp;scripts", site.Get("csogateway.axd?reset=types%26scripts"));
       Assert.Contains("EXC-I-000", site.GetError("csogateway.axd?view=System.Int32&import=CsoGateway.System.js"));
       Assert.Contains("EXC-I-001", site.GetError("csogateway.axd?list=all"));
     }

@@ -91,7 +91,10 @@ namespace ca.veltania.csogateway.Reflection
       }
 
       // we parse the native type library (CsoNativeTypes.xml)
-      csoNativeTypesLibrary = serializer.Deserialize( getResourceStream( "CsoNativeTypes.xml" ) ) as ca.veltania.csogateway.Configuration.Library;
+      using (Stream stream = getResourceStream( "CsoNativeTypes.xml" ))
+      {
+        csoNativeTypesLibrary = serializer.Deserialize( stream ) as ca.veltania.csogateway.Configuration.Library;
+      }
 
       csoNativeTypesLibrary.initializeExtendedFields();
 
@@ -1622,8 +1625,10 @@ namespace ca.veltania.csogateway.Reflection
     /// <returns></returns>
     internal static string getScriptForFileName( string fileName )
     {
-      StreamReader temp = new StreamReader( getResourceStream( fileName ) );
-      return temp.ReadToEnd();
+      using (StreamReader temp = new StreamReader( getResourceStream( fileName ) ))
+      {
+        return temp.ReadToEnd();
+      }
     }
 
     /// <summary>

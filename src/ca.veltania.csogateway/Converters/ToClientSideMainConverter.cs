@@ -48,6 +48,10 @@ namespace ca.veltania.csogateway
         {
           builder.Append("\\n");
         }
+        else if (s[ctr] == '<' || s[ctr] == '\u2028' || s[ctr] == '\u2029')
+        {
+          builder.Append("\\u").Append(((Int32) s[ctr]).ToString("x4", CultureInfo.InvariantCulture));
+        }
         else
         {
           builder.Append(s[ctr]);

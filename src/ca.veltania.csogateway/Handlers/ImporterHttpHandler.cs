@@ -115,7 +115,7 @@ namespace ca.veltania.csogateway
         }
         else
         {
-          resultGenerator = String.Format("Cannot find type '{0}'.", typeName);
+          resultGenerator = String.Format("Cannot find type '{0}'.", HttpUtility.HtmlEncode(typeName));
         }
 
         context.Response.ClearHeaders();
@@ -136,7 +136,7 @@ namespace ca.veltania.csogateway
         }
         else
         {
-          logResult = String.Format("Unrecognized sub-command: {0}", cmdName);
+          logResult = String.Format("Unrecognized sub-command: {0}", HttpUtility.HtmlEncode(cmdName));
         }
 
         context.Response.ClearHeaders();

@@ -15,7 +15,7 @@ namespace ca.veltania.csogateway.Converters.Collections
             {
                 ToClientSideMainConverter.RenderCsoCompatibleObject(nvCollection.Keys[i], builder);
                 builder.Append(",[");
-                String[] valueArray = nvCollection.GetValues(i);
+                String[] valueArray = nvCollection.GetValues(i) ?? new String[0];
                 for (int j = 0; j < valueArray.Length; j++)
                 {
                     ToClientSideMainConverter.RenderCsoCompatibleObject(valueArray[j], builder);
