@@ -37,7 +37,7 @@ namespace ca.veltania.csogateway
         else
         {
           var typeName = DependencyGraph.CsoGeneratedTypeNameInDescriptor(fileNameOrCsoTypeName);
-          var typeAssemblyName = DependencyGraph.AssemblyQualifiedNameInCsoGeneraedTypeDescriptor(fileNameOrCsoTypeName);
+          var typeAssemblyName = DependencyGraph.AssemblyQualifiedNameInCsoGeneratedTypeDescriptor(fileNameOrCsoTypeName);
 
           if (!Loader.csoTypeExist(typeName))
           {
@@ -57,7 +57,7 @@ namespace ca.veltania.csogateway
       }
       else if (context.Request.QueryString[ImporterHttpHandler.viewCsoTypeForCmdName] != null)
       {
-        var resultGenerator = String.Empty;
+        var resultMessage = String.Empty;
         var sourceCode = String.Empty;
         var typeName = context.Request.QueryString[viewCsoTypeForCmdName];
         var aType = Type.GetType(typeName);
@@ -79,7 +79,7 @@ namespace ca.veltania.csogateway
         {
           if (Loader.javascriptPrimitiveTypeExistFor(aType) || Loader.javascriptPredefinedCoreObjectExistFor(aType))
           {
-            resultGenerator = String.Format("Type '{0}' maps to a javascript primitive type or a javascript predefined core object", aType.FullName);
+            resultMessage = String.Format("Type '{0}' maps to a javascript primitive type or a javascript predefined core object", aType.FullName);
           }
           else
           {
@@ -95,7 +95,7 @@ namespace ca.veltania.csogateway
 
             if (Loader.csoTypeExistFor(aType))
             {
-              resultGenerator = String.Format("Server side: '{1}'<br />Client side: '{0}'", Loader.getCsoTypeForType(aType).FullTypeName, aType.AssemblyQualifiedName);
+              resultMessage = String.Format("Server side: '{1}'<br />Client side: '{0}'", Loader.getCsoTypeForType(aType).FullTypeName, aType.AssemblyQualifiedName);
               if (Loader.csoGeneratedTypeExistFor(aType))
               {
                 var generatedType = (CsoGeneratedType) Loader.getCsoTypeForType(aType);
@@ -109,19 +109,19 @@ namespace ca.veltania.csogateway
             }
             else
             {
-              resultGenerator = String.Format("Type '{0}' is not cso-compatible.", aType.FullName);
+              resultMessage = String.Format("Type '{0}' is not cso-compatible.", aType.FullName);
             }
           }
         }
         else
         {
-          resultGenerator = String.Format("Cannot find type '{0}'.", HttpUtility.HtmlEncode(typeName));
+          resultMessage = String.Format("Cannot find type '{0}'.", HttpUtility.HtmlEncode(typeName));
         }
 
         context.Response.ClearHeaders();
         context.Response.CacheControl = "private";
         context.Response.ContentType = "text/html";
-        context.Response.Write(String.Format("<html><body><h3>{0}</h3><br /><br /><pre>{1}</pre></body></html>", resultGenerator, sourceCode));
+        context.Response.Write(String.Format("<html><body><h3>{0}</h3><br /><br /><pre>{1}</pre></body></html>", resultMessage, sourceCode));
         context.Response.End();
       }
       else if (context.Request.QueryString[ImporterHttpHandler.resetCmdName] != null)

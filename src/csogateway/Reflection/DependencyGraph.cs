@@ -61,7 +61,7 @@ namespace ca.veltania.csogateway.Reflection {
         internal static String CsoGeneratedTypeNameInDescriptor(String descriptor) {
             return descriptor.Split("()".ToCharArray(),StringSplitOptions.RemoveEmptyEntries)[0];
         }
-        internal static String AssemblyQualifiedNameInCsoGeneraedTypeDescriptor(String descriptor) {
+        internal static String AssemblyQualifiedNameInCsoGeneratedTypeDescriptor(String descriptor) {
             return descriptor.Split("()".ToCharArray(),StringSplitOptions.RemoveEmptyEntries)[1];
         }
         private DependencyGraph() {

@@ -1098,17 +1098,17 @@ namespace ca.veltania.csogateway.Reflection
     {
       bool returnValue = true;
 
-      Type currentTyp = propInfo.DeclaringType;
+      Type currentType = propInfo.DeclaringType;
       PropertyInfo candidate = null;
-      while (currentTyp.BaseType != null)
+      while (currentType.BaseType != null)
       {
-        if (mapsToCsoGeneratedType( currentTyp ) && !( (CsoGeneratedType) allCsoTypes[ currentTyp ] ).LookupBaseType)
+        if (mapsToCsoGeneratedType( currentType ) && !( (CsoGeneratedType) allCsoTypes[ currentType ] ).LookupBaseType)
         {
           break;
         }
 
-        currentTyp = currentTyp.BaseType;
-        candidate = currentTyp.GetProperty( propInfo.Name, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance );
+        currentType = currentType.BaseType;
+        candidate = currentType.GetProperty( propInfo.Name, BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance );
         if (candidate != null && !isPropertyExcluded( candidate ))
         {
           returnValue = false;
@@ -1168,8 +1168,8 @@ namespace ca.veltania.csogateway.Reflection
           Type baseType = type.BaseType;
           while (baseType != null)
           {
-            object[] testmap = baseType.GetCustomAttributes( typeof( CsoGeneratedTypeAttribute ), false );
-            if (testmap.Length > 0)
+            object[] attributes = baseType.GetCustomAttributes( typeof( CsoGeneratedTypeAttribute ), false );
+            if (attributes.Length > 0)
             {
               // the base type will be the type name prefixed by the namespace defined in the
               // value of ClientSideNamespace or the default one in case of non defined
@@ -1563,7 +1563,7 @@ namespace ca.veltania.csogateway.Reflection
     /// <returns></returns>
     internal static bool javascriptPredefinedCoreObjectExistFor( Type aType )
     {
-      return mapsToJavascriptPredifinedCoreObject( aType );
+      return mapsToJavascriptPredefinedCoreObject( aType );
     }
 
     /// <summary>
@@ -1665,7 +1665,7 @@ namespace ca.veltania.csogateway.Reflection
     /// <returns></returns>
     private static bool isCsoCompatible( Type aType )
     {
-      return ( mapsToJavascriptPrimitiveType( aType ) || ( mapsToCsoType( aType ) ) || mapsToJavascriptPredifinedCoreObject( aType ) );
+      return ( mapsToJavascriptPrimitiveType( aType ) || ( mapsToCsoType( aType ) ) || mapsToJavascriptPredefinedCoreObject( aType ) );
     }
 
     /// <summary>
@@ -1702,7 +1702,7 @@ namespace ca.veltania.csogateway.Reflection
     /// </summary>
     /// <param name="aType"></param>
     /// <returns></returns>
-    private static bool mapsToJavascriptPredifinedCoreObject( Type aType )
+    private static bool mapsToJavascriptPredefinedCoreObject( Type aType )
     {
       Type target = normalizeType( aType );
 			return target == typeof(DateTime) || target.BaseType == typeof(Array);

@@ -11,10 +11,10 @@ namespace ca.veltania.csogateway.Converters.Collections
         {
             Stack sourceCollection = (Stack)sourceObject;
             builder.Append("new CsoGateway.Collections.Stack(");
-            Object[] queueObjects = sourceCollection.ToArray();
-            for (int i = queueObjects.Length - 1; i >= 0; i--)
+            Object[] stackObjects = sourceCollection.ToArray();
+            for (int i = stackObjects.Length - 1; i >= 0; i--)
             {
-                ToClientSideMainConverter.RenderCsoCompatibleObject(queueObjects[i], builder);
+                ToClientSideMainConverter.RenderCsoCompatibleObject(stackObjects[i], builder);
                 if (i > 0) builder.Append(',');
             }
             builder.Append(')');
