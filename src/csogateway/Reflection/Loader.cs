@@ -578,8 +578,6 @@ namespace ca.veltania.csogateway.Reflection
     {
       StringBuilder builder = new StringBuilder();
 
-      CsoGeneratedTypeAttribute attrib = (CsoGeneratedTypeAttribute) csoGenType.ServerSideType.GetCustomAttributes( typeof( CsoGeneratedTypeAttribute ), false )[ 0 ];
-
       // get the constants for the class
       List<FieldInfo> constFields = getConstFields( csoGenType.ServerSideType );
       List<PropertyInfo> definedProperties;
@@ -656,7 +654,7 @@ namespace ca.veltania.csogateway.Reflection
       {
         builder.Append( string.Format( "{0}.{1}.{2} = ", namespaceName, csoGenType.ServerSideType.Name, fieldInfo.Name ) );
         ToClientSideMainConverter.RenderCsoCompatibleObject( fieldInfo.GetValue( null ), builder );
-        builder.AppendLine( string.Format( ";" ) );
+        builder.AppendLine( ";" );
       }
       if (constFields.Count > 0)
       {
@@ -723,8 +721,6 @@ namespace ca.veltania.csogateway.Reflection
     {
       StringBuilder builder = new StringBuilder();
 
-      CsoGeneratedTypeAttribute attrib = (CsoGeneratedTypeAttribute) csoGenType.ServerSideType.GetCustomAttributes( typeof( CsoGeneratedTypeAttribute ), false )[ 0 ];
-
       // get the constants for the class
       List<FieldInfo> constFields = getConstFields( csoGenType.ServerSideType );
 
@@ -776,7 +772,7 @@ namespace ca.veltania.csogateway.Reflection
       {
         builder.Append( string.Format( "{0}.{1}.{2} = ", namespaceName, csoGenType.ServerSideType.Name, fieldInfo.Name ) );
         ToClientSideMainConverter.RenderCsoCompatibleObject( fieldInfo.GetValue( null ), builder );
-        builder.AppendLine( string.Format( ";" ) );
+        builder.AppendLine( ";" );
       }
       if (constFields.Count > 0)
       {
@@ -1328,8 +1324,6 @@ namespace ca.veltania.csogateway.Reflection
     {
       StringBuilder builder = new StringBuilder();
 
-      CsoGeneratedTypeAttribute attrib = (CsoGeneratedTypeAttribute) csoGenType.ServerSideType.GetCustomAttributes( typeof( CsoGeneratedTypeAttribute ), false )[ 0 ];
-
       // get the namespace to used to generating a File.
       string namespaceName = getCsoGeneratedTypeNamespaceName( csoGenType.ServerSideType );
 
@@ -1732,7 +1726,7 @@ namespace ca.veltania.csogateway.Reflection
       CsoType type = null;
       if (allCsoTypes[ target ] != null)
       {
-        type = allCsoTypes[ target ] as CsoType;
+        type = allCsoTypes[ target ];
       }
 
       return type != null && type is CsoGeneratedType;
@@ -1750,7 +1744,7 @@ namespace ca.veltania.csogateway.Reflection
       CsoType type = null;
       if (allCsoTypes[ target ] != null)
       {
-        type = allCsoTypes[ target ] as CsoType;
+        type = allCsoTypes[ target ];
       }
 
       return type != null && type is CsoNativeType;
