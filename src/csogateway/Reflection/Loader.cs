@@ -11,7 +11,7 @@ namespace ca.veltania.csogateway.Reflection
 {
   /// <summary>
   /// The Loader class is where the main work is done. It loads and parses the native type strucutures
-  /// from the CsoNativeTyes.xml file, generates the native type's script file information objects
+  /// from the CsoNativeTypes.xml file, generates the native type's script file information objects
   /// lazilly when the type is parsed for dependencies and also identify the appropriate converters
   /// and lazilly load them. It also generates the CsoGeneratedType objects from decorated 
   /// types and generates the javascript for it.
@@ -34,7 +34,7 @@ namespace ca.veltania.csogateway.Reflection
 
     /// <summary>
     /// Static ctor. Initializing the CsoTypeCollection and then
-    /// loading the native types information from the embbeded CsoNativesType.xml
+    /// loading the native types information from the embbeded CsoNativeTypes.xml
     /// file. Also doing the minimal amount of init beore
     /// </summary>
     static Loader()
@@ -68,7 +68,7 @@ namespace ca.veltania.csogateway.Reflection
 
     /// <summary>
     /// Reads the native types information from the
-    /// CsoNativesType.xml file and parse the information
+    /// CsoNativeTypes.xml file and parse the information
     /// to create the native types. the native types are added
     /// to the collection of CsoType.
     /// 
