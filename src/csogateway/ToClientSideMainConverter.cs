@@ -22,7 +22,7 @@ namespace ca.veltania.csogateway
       RenderObject(csoCompatibleObject, builder);
     }
 
-    private static void RenderString(String s, StringBuilder builder)
+    internal static void RenderString(String s, StringBuilder builder)
     {
       builder.Append("'");
 

@@ -86,8 +86,9 @@ namespace ca.veltania.csogateway.Controls
                     }
                     catch (Exception ex)
                     {
-                        string message = (ex.Message ?? String.Empty).Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n").Replace("<", "\\u003c").Replace("\u2028", "\\u2028").Replace("\u2029", "\\u2029");
-                        this.objectCreationString = String.Format("'{0}'", message);
+                        stringBuilder.Length = 0;
+                        ToClientSideMainConverter.RenderString(ex.Message ?? String.Empty, stringBuilder);
+                        this.objectCreationString = stringBuilder.ToString();
                     }
                 }
             }
